@@ -419,7 +419,7 @@ namespace ZENLEREX.Client.Ft
                 }
                 if(_Gridinput[i,"Price"]!= null)
                 {                        
-                    Price = CommonFunction.MoneyDeci(decimal.Parse(_Gridinput[i,"Price"].ToString()));
+                    Price = CommonFunction.UnitPriceDeci(decimal.Parse(_Gridinput[i,"Price"].ToString()));
                 }
                 // A zero amount or price clears the base-currency cell instead of writing 0.
                 if(Money != 0)
@@ -427,7 +427,7 @@ namespace ZENLEREX.Client.Ft
                 else
                     _Gridinput[i,"MoneyStandard"] = null;
                 if(Price != 0)
-                    _Gridinput[i,"PriceStandard"] = CommonFunction.MoneyDeci(Price*AccRate);
+                    _Gridinput[i,"PriceStandard"] = CommonFunction.UnitPriceDeci(Price*AccRate);
                 else
                     _Gridinput[i,"PriceStandard"] = null;
             }
