@@ -22,15 +22,7 @@ namespace Stubs
             DataSet data = new DataSet("ServerData");
             data.ReadXml(File.Exists(path) ? path : Path.Combine(folder, "ServerSeed.xml"));
             output = new DataSet();
-            string error;
-            try
-            {
-                error = Run(operationCode, input, data, output);
-            }
-            catch (FormatException)
-            {
-                error = "数据格式错误！";
-            }
+            string error = Run(operationCode, input, data, output);
             if (error == null)
             {
                 data.WriteXml(path, XmlWriteMode.WriteSchema);
