@@ -68,6 +68,7 @@ namespace CreditBill.Tests
             Assert.Equal("6.5", Text("AccRate"));
             Assert.Equal("False", Text("StandardFlag"));
             Assert.Equal(65m, Cell(1, "MoneyStandard"));
+            Assert.Equal("合计  数量：4  金额：10  本位币金额：65", Totals);
             Pick("ForeignCurrCode", "RMB");
             Click("SaveButton");
             Click("UpdateButton");
@@ -85,6 +86,7 @@ namespace CreditBill.Tests
             Type("AccRate", "2");
             Assert.Equal(18.76m, Cell(1, "MoneyStandard"));
             Assert.Equal(4.6912m, Cell(1, "PriceStandard"));
+            Assert.Equal("合计  数量：4  金额：9.38  本位币金额：18.76", Totals);
         }
 
         [Fact]
