@@ -42,7 +42,10 @@ namespace Stubs
                 foreach (DataRow dr in input.Tables["QueryCondition"].Rows)
                     cond[dr["Name"].ToString()] = dr["Value"].ToString();
             string id;
-            cond.TryGetValue(Key, out id);
+            if (input.Tables.Contains(Main))
+                id = input.Tables[Main].Rows[0][Key].ToString();
+            else
+                cond.TryGetValue(Key, out id);
             DataRow bill = Rows(data, Main).FirstOrDefault(r => r[Key].ToString() == id);
             bool approved = bill != null && bill["Checker"].ToString() != "";
             switch (code)
@@ -83,13 +86,11 @@ namespace Stubs
                     return null;
                 case "Ft_Credit_Insert":
                 case "Ft_Credit_Update":
-                    id = input.Tables[Main].Rows[0][Key].ToString();
-                    bill = Rows(data, Main).FirstOrDefault(r => r[Key].ToString() == id);
                     if (code == "Ft_Credit_Insert" && bill != null)
                         return "单据已存在！";
                     if (code == "Ft_Credit_Update" && bill == null)
                         return "单据不存在！";
-                    if (bill != null && bill["Checker"].ToString() != "")
+                    if (approved)
                         return "单据已审核，不能修改！";
                     Remove(data, id);
                     data.Merge(input.Tables[Main], false, MissingSchemaAction.Add);
