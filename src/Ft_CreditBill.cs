@@ -726,9 +726,10 @@ namespace ZENLEREX.Client.Ft
             {
                 decimal Quantity = 0;
                 decimal TaxRate = 0;
-                // A rate of zero leaves TaxRate at zero. In that case the base-currency cells are
-                // not overwritten here, apart from being cleared alongside a zero amount.
-                if(decimal.Parse(FindControl("AccRate").Text) != 0)
+                // A blank, "null" or zero rate leaves TaxRate at zero. In that case the base-currency
+                // cells are not overwritten here, apart from being cleared alongside a zero amount.
+                if(FindControl("AccRate").Text.Trim() != "null" && FindControl("AccRate").Text.Trim() != ""
+                    && decimal.Parse(FindControl("AccRate").Text) != 0)
                     TaxRate = decimal.Parse(FindControl("AccRate").Text);                
                 if(_GridInput[iRow, "Quantity"] != null)
                 {
@@ -768,7 +769,8 @@ namespace ZENLEREX.Client.Ft
                     Quantity = decimal.Parse(_GridInput[iRow, "Quantity"].ToString());
                 }
                 decimal TaxRate = 0;
-                if(decimal.Parse(FindControl("AccRate").Text) != 0)
+                if(FindControl("AccRate").Text.Trim() != "null" && FindControl("AccRate").Text.Trim() != ""
+                    && decimal.Parse(FindControl("AccRate").Text) != 0)
                     TaxRate = decimal.Parse(FindControl("AccRate").Text);    
                 decimal Price = 0;
                 if (_GridInput[iRow, "Price"] != null)
@@ -806,7 +808,8 @@ namespace ZENLEREX.Client.Ft
                     Money = decimal.Parse(_GridInput[iRow, "Money"].ToString());
                 }
                 decimal TaxRate = 0;
-                if(decimal.Parse(FindControl("AccRate").Text) != 0)
+                if(FindControl("AccRate").Text.Trim() != "null" && FindControl("AccRate").Text.Trim() != ""
+                    && decimal.Parse(FindControl("AccRate").Text) != 0)
                     TaxRate = decimal.Parse(FindControl("AccRate").Text);    
                 // With no quantity the unit price cannot be derived from the amount, so every
                 // dependent cell is cleared. Clearing first also means the division below is never

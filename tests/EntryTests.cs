@@ -38,6 +38,11 @@ namespace CreditBill.Tests
             Assert.Equal(162.5m, Cell(1, "PriceStandard"));
             Assert.Equal(650m, Cell(1, "MoneyStandard"));
             Assert.Equal("合计  数量：4  金额：100  本位币金额：650", Totals);
+            Bill.FindControl("AccRate").Text = "";
+            Edit(1, "Quantity", "5");
+            Edit(1, "Price", "2");
+            Edit(1, "Money", "20");
+            Assert.Equal(4m, Cell(1, "Price"));
         }
 
         [Fact]
