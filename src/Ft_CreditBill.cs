@@ -373,13 +373,13 @@ namespace ZENLEREX.Client.Ft
         private void ControlAccRate()
         {
             // A blank StandardFlag leaves ReadOnly unchanged. The rate is locked only when the
-            // flag is "True" and the form is modifying or viewing; in every other case it is
-            // editable.
+            // flag is "True" and the form is adding, modifying or viewing; in every other case it
+            // is editable.
             if(FindControl("StandardFlag").Text != "")
             {
                 if(FindControl("StandardFlag").Text == "True")
                 {
-                    if(OperationState == (int)OperationStateStatus.Modify || OperationState == (int)OperationStateStatus.View)
+                    if(OperationState == (int)OperationStateStatus.AddNew || OperationState == (int)OperationStateStatus.Modify || OperationState == (int)OperationStateStatus.View)
                     {
                         MyInputText _InputText = (MyInputText)FindControl("AccRate");
 

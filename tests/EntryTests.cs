@@ -88,6 +88,7 @@ namespace CreditBill.Tests
             Open();
             Edit(1, "Quantity", "4");
             Edit(1, "Price", "2.3456");
+            Pick("ForeignCurrCode", "USD");
             Type("AccRate", "2");
             Assert.Equal(18.76m, Cell(1, "MoneyStandard"));
             Assert.Equal(4.6912m, Cell(1, "PriceStandard"));
