@@ -361,6 +361,7 @@ namespace ZENLEREX.Client.Ft
                 // cells.
                 _Gridinput.SumOperation();
             }
+            frm.Dispose();
         }
         private void UpdateInputContrilStateDate()
         {
