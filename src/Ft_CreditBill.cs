@@ -7,13 +7,7 @@ using System.Windows.Forms;
 using ZENLEREX.Win.Frm;
 using ZENLEREX.Win.Common;
 using ZENLEREX.Win.UserControl;
-using System;
-using System.Windows.Forms;
-using ZENLEREX.Win.Frm;
-using ZENLEREX.Win.Common;
-using ZENLEREX.Win.UserControl;
 using C1.Win.C1FlexGrid;
-using System.Data;
 
 namespace ZENLEREX.Client.Ft
 {
