@@ -659,7 +659,6 @@ namespace ZENLEREX.Client.Ft
         private void Ft_CreditBill_InputTextTextChangedLeave(object sender, System.EventArgs e)
         {            
             MyInputText _Source = (MyInputText)sender;
-            GridInput _Gridinput = (GridInput)FindControl(GridInputName);  
             // Leaving the rate or currency text box reprices every line.
             if(_Source.Name == "AccRate" || _Source.Name == "ForeignCurrCode" )
                 AccRateChange();
