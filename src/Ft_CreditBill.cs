@@ -719,12 +719,12 @@ namespace ZENLEREX.Client.Ft
             if(sColName == "Quantity")
             {
                 decimal Quantity = 0;
-                decimal TaxRate = 0;
-                // A blank, "null" or zero rate leaves TaxRate at zero. In that case the base-currency
+                decimal AccRate = 0;
+                // A blank, "null" or zero rate leaves AccRate at zero. In that case the base-currency
                 // cells are not overwritten here, apart from being cleared alongside a zero amount.
                 if(FindControl("AccRate").Text.Trim() != "null" && FindControl("AccRate").Text.Trim() != ""
                     && decimal.Parse(FindControl("AccRate").Text) != 0)
-                    TaxRate = decimal.Parse(FindControl("AccRate").Text);                
+                    AccRate = decimal.Parse(FindControl("AccRate").Text);                
                 if(_GridInput[iRow, "Quantity"] != null)
                 {
                     Quantity = decimal.Parse(_GridInput[iRow, "Quantity"].ToString());
@@ -734,8 +734,8 @@ namespace ZENLEREX.Client.Ft
                 if (_GridInput[iRow, "Price"] != null)
                 {
                     Price = decimal.Parse(_GridInput[iRow, "Price"].ToString());
-                    if (TaxRate != 0)
-                        _GridInput[iRow, "PriceStandard"] = CommonFunction.UnitPriceDeci(Price * TaxRate); 
+                    if (AccRate != 0)
+                        _GridInput[iRow, "PriceStandard"] = CommonFunction.UnitPriceDeci(Price * AccRate); 
                 }
                 // Example: quantity 4 and price 2.5 give Money 10. With AccRate 6.5, MoneyStandard
                 // becomes 65, before the rounding done by MoneyDeci.
@@ -745,8 +745,8 @@ namespace ZENLEREX.Client.Ft
                 if (Money != 0)
                 {
                     _GridInput[iRow, "Money"] = Money;
-                    if(TaxRate != 0)
-                        _GridInput[iRow, "MoneyStandard"] = CommonFunction.MoneyDeci(Money * TaxRate);
+                    if(AccRate != 0)
+                        _GridInput[iRow, "MoneyStandard"] = CommonFunction.MoneyDeci(Money * AccRate);
                 }
                 else
                 {
@@ -762,10 +762,10 @@ namespace ZENLEREX.Client.Ft
                 {
                     Quantity = decimal.Parse(_GridInput[iRow, "Quantity"].ToString());
                 }
-                decimal TaxRate = 0;
+                decimal AccRate = 0;
                 if(FindControl("AccRate").Text.Trim() != "null" && FindControl("AccRate").Text.Trim() != ""
                     && decimal.Parse(FindControl("AccRate").Text) != 0)
-                    TaxRate = decimal.Parse(FindControl("AccRate").Text);    
+                    AccRate = decimal.Parse(FindControl("AccRate").Text);    
                 decimal Price = 0;
                 if (_GridInput[iRow, "Price"] != null)
                 {
@@ -773,14 +773,14 @@ namespace ZENLEREX.Client.Ft
                 }
                 // Unlike the Quantity branch, this branch also writes PriceStandard when the price
                 // is zero but the rate is not, which gives a stored product of 0.
-                if(Price != 0 || TaxRate != 0)
-                    _GridInput[iRow, "PriceStandard"] = CommonFunction.UnitPriceDeci(Price * TaxRate);
+                if(Price != 0 || AccRate != 0)
+                    _GridInput[iRow, "PriceStandard"] = CommonFunction.UnitPriceDeci(Price * AccRate);
                 decimal Money = CommonFunction.MoneyDeci(Quantity * Price);
                 if (Money != 0)
                 {
                     _GridInput[iRow, "Money"] = Money;
-                    if(TaxRate != 0)
-                        _GridInput[iRow, "MoneyStandard"] = CommonFunction.MoneyDeci(Money * TaxRate);
+                    if(AccRate != 0)
+                        _GridInput[iRow, "MoneyStandard"] = CommonFunction.MoneyDeci(Money * AccRate);
                 }
                 else
                 {
@@ -801,10 +801,10 @@ namespace ZENLEREX.Client.Ft
                 {
                     Money = decimal.Parse(_GridInput[iRow, "Money"].ToString());
                 }
-                decimal TaxRate = 0;
+                decimal AccRate = 0;
                 if(FindControl("AccRate").Text.Trim() != "null" && FindControl("AccRate").Text.Trim() != ""
                     && decimal.Parse(FindControl("AccRate").Text) != 0)
-                    TaxRate = decimal.Parse(FindControl("AccRate").Text);    
+                    AccRate = decimal.Parse(FindControl("AccRate").Text);    
                 // With no quantity the unit price cannot be derived from the amount, so every
                 // dependent cell is cleared. Clearing first also means the division below is never
                 // by zero.
@@ -816,16 +816,16 @@ namespace ZENLEREX.Client.Ft
                 }
                 else
                 {
-                    if(TaxRate != 0)
-                        _GridInput[iRow, "MoneyStandard"] = CommonFunction.MoneyDeci(Money * TaxRate);
+                    if(AccRate != 0)
+                        _GridInput[iRow, "MoneyStandard"] = CommonFunction.MoneyDeci(Money * AccRate);
                     // Example: Money 100 and quantity 8 give Price 12.5. With AccRate 2,
                     // PriceStandard becomes 25, each rounded by UnitPriceDeci.
                     decimal Price = CommonFunction.UnitPriceDeci(Money / Quantity);
                     if (Price != 0)
                     {
-                        // This line multiplies even when TaxRate is 0, so PriceStandard can be set
+                        // This line multiplies even when AccRate is 0, so PriceStandard can be set
                         // to 0 rather than left as it was.
-                        _GridInput[iRow, "PriceStandard"] = CommonFunction.UnitPriceDeci(Price * TaxRate);
+                        _GridInput[iRow, "PriceStandard"] = CommonFunction.UnitPriceDeci(Price * AccRate);
                         _GridInput[iRow, "Price"] = Price;
                     }
                     else
