@@ -350,14 +350,14 @@ namespace ZENLEREX.Client.Ft
                 //绑定单据主表数据
                 BillBrowseData(frm.SelectData, true);
                 //根据输入数据更改控件状态
-                UpdateInputContrilStateDate();
+                UpdateInputControlStateData();
                 // Totals are recomputed last, after AccRateChange has refreshed the base-currency
                 // cells.
                 _Gridinput.SumOperation();
             }
             frm.Dispose();
         }
-        private void UpdateInputContrilStateDate()
+        private void UpdateInputControlStateData()
         {
             //重新根据汇率更新
             AccRateChange();
